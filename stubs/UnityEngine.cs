@@ -24,7 +24,7 @@ namespace UnityEngine
             var instance = new T();
             try
             {
-                typeof(T).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(instance, null);
+                typeof(T).GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(instance, null);
             }
             catch (TargetInvocationException e)
             {
