@@ -117,9 +117,10 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object, new()
         {
-            if (!assets.TryGetValue(Key(name), out var asset))
+            var key = Key(name);
+            if (!assets.TryGetValue(key, out var asset))
                 return null;
-            return (T)(asset ?? (assets[Key(name)] = new T { name = Path.GetFileNameWithoutExtension(name.Replace('\\', '/')) }));
+            return (T)(asset ?? (assets[key] = new T { name = Path.GetFileNameWithoutExtension(name.Replace('\\', '/')) }));
         }
 
         private static string Key(string name) => name.Trim().Replace('\\', '/').ToLowerInvariant();
