@@ -13,7 +13,7 @@ public class JobTests
 {
     private readonly StringWriter log = new StringWriter();
     private readonly PaladinPlugin paladin = new GameObject("Manager").AddComponent<PaladinPlugin>();
-    private readonly GameObject body;
+    private readonly GameObject body, model;
     private readonly Renderer[] renderers;
 
     public JobTests()
@@ -22,7 +22,8 @@ public class JobTests
         BodyCatalog.availability = default;
         paladin.Start();
         body = PaladinPlugin.characterPrefab;
-        renderers = body.GetComponent<ModelLocator>().modelTransform.gameObject.GetComponentsInChildren<Renderer>();
+        model = body.GetComponent<ModelLocator>().modelTransform.gameObject;
+        renderers = model.GetComponentsInChildren<Renderer>();
     }
 
     // As the host does, after the Paladin mod's start: the game's shader, the plug-in's start,
@@ -32,7 +33,7 @@ public class JobTests
         new Shader("Hopoo Games/Deferred/Standard");
         paladin.gameObject.AddComponent<LilithPaladinPlugin>().Start();
         BodyCatalog.Init(new[] { body });
-        return body.GetComponent<ModelLocator>().modelTransform.gameObject.GetComponent<ModelSkinController>().skins;
+        return model.GetComponent<ModelSkinController>().skins;
     }
 
     [Fact]
