@@ -13,7 +13,7 @@ using MonoMod.RuntimeDetour;
 
 namespace LilithPaladin
 {
-    [BepInPlugin("com.BrareDor.LilithPaladin", "LilithPaladin", "1.0.3")]
+    [BepInPlugin(ModGuid, ModName, ModVer)]
     [BepInDependency("com.rob.Paladin", BepInDependency.DependencyFlags.HardDependency)]
     [R2APISubmoduleDependency(new string[]
     {
