@@ -76,17 +76,17 @@ namespace LilithPaladin
             // While the hook is applied, SkinDef.Awake runs the empty Nothing body instead of the
             // original, so CreateInstance in AddSkin does not run Awake logic on a SkinDef whose
             // fields are still unset.
-            var dabRoutineHook = new Hook(
+            var skinDefAwakeHook = new Hook(
                 typeof(SkinDef).GetMethod("Awake", BindingFlags.NonPublic | BindingFlags.Instance),
                 new Action<Action<SkinDef>, SkinDef>(Instance.Nothing)
             );
-            dabRoutineHook.Apply();
+            skinDefAwakeHook.Apply();
 
             AddSkin();
 
             // Undoing right after AddSkin confines the skip to the single SkinDef created there;
             // later SkinDefs run their normal Awake.
-            dabRoutineHook.Undo();
+            skinDefAwakeHook.Undo();
         }
 
         private void Nothing(Action<SkinDef> orig, SkinDef self)
