@@ -203,7 +203,7 @@ namespace LilithPaladin
                 skinController.skins[skinController.skins.Length - 1] = skinDefLilith;
 
 
-                BodyIndex m_bodyIndex = BodyCatalog.FindBodyIndex(paladinBodyPrefab);
+                BodyIndex bodyIndex = BodyCatalog.FindBodyIndex(paladinBodyPrefab);
 
                 // BodyCatalog keeps its own per-body skin arrays, separate from the
                 // ModelSkinController. After the resize below, the controller holds a new array,
@@ -213,7 +213,7 @@ namespace LilithPaladin
 
                 // The array obtained above is modified in place; SetValue writes that same
                 // reference back.
-                skins[(int)m_bodyIndex] = skinController.skins;
+                skins[(int)bodyIndex] = skinController.skins;
                 typeof(BodyCatalog).GetField("skins", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, skins);
 
                 LilithPaladinPlugin.skinDefLilith = skinDefLilith;
