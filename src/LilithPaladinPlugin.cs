@@ -130,7 +130,6 @@ namespace LilithPaladin
                 // Skin 0 is used as the base. Parts this skin does not replace keep the default
                 // skin's setup.
                 SkinDef defaultSkin = skinController.skins[0];
-                GameObject masterySword = PaladinMod.Modules.Projectiles.swordBeamProjectile;
 
                 // This local shadows the static field until it is copied there at the end, so
                 // OnSkinAdded only sees a skin that reached that point without throwing.
@@ -191,7 +190,7 @@ namespace LilithPaladin
                 {
                     new SkinDef.ProjectileGhostReplacement
                     {
-                        projectilePrefab = masterySword,
+                        projectilePrefab = PaladinMod.Modules.Projectiles.swordBeamProjectile,
                         projectileGhostReplacementPrefab = PaladinMod.Modules.Projectiles.CloneAndColorSwordBeam(new Color(0.5f, 0f, 1f), 0.9f),
                     }
                 };
