@@ -205,7 +205,7 @@ namespace LilithPaladin
                 BodyIndex bodyIndex = BodyCatalog.FindBodyIndex(paladinBodyPrefab);
 
                 // BodyCatalog keeps its own per-body skin arrays, separate from the
-                // ModelSkinController. After the resize below, the controller holds a new array,
+                // ModelSkinController. After the resize above, the controller holds a new array,
                 // so the catalog entry must be pointed at it or the catalog would not list the
                 // added skin.
                 SkinDef[][] skins = (typeof(BodyCatalog).GetField("skins", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) as SkinDef[][]);
